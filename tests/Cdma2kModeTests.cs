@@ -1,6 +1,8 @@
 using System.Linq;
 using Agilent.Sa.System;
 using Agilent.SA.Cdma2kApplication;
+using Agilent.SA.Measurements;
+using Keysight.SA.Data;
 using Xunit;
 
 namespace Cdma2kTests
@@ -20,6 +22,11 @@ namespace Cdma2kTests
             return app;
         }
 
+        private static IParameter<T> Setting<T>(Cdma2kApplication app, string key)
+        {
+            return (IParameter<T>)app.DataDictionary[key];
+        }
+
         [Theory]
         [InlineData(ProductFamilyEnum.PXA, null, "MON", "CHP ACP SEM SPE OBW CDP RHO PST EVMQ MON WAV")]
         [InlineData(ProductFamilyEnum.VXT, null, "MON", "CHP ACP SEM OBW CDP RHO PST EVMQ MON WAV")]
@@ -32,6 +39,20 @@ namespace Cdma2kTests
             Assert.Equal(names.Split(' '), app.Measurements.Select(m => m.Name));
             Assert.Equal(current, app.CurrentMeasurement.Name);
             Assert.All(app.Measurements, m => Assert.Equal("Cdma2k.1.0.0", m.MacRelation));
+        }
+
+        [Theory]
+        [InlineData(10752, true)]
+        [InlineData(10751, false)]
+        public void StoreCopiesTheIqMeasurementsSamplesToTheCaptureBuffer(int count, bool valid)
+        {
+            Cdma2kApplication app = StartMode(measName: "CDP");
+            ((Measurement)app.CurrentMeasurement).Samples = new float[count];
+
+            Assert.Null(app.ScpiTree.Run(":FEED:DATA:STOR"));
+
+            Assert.Equal(count, app.CaptureBuffer.Length);
+            Assert.Equal(valid, Setting<bool>(app, "IsCaptureBufferValid").Value);
         }
     }
 }

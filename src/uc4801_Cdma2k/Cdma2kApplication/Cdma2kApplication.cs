@@ -212,6 +212,7 @@ namespace Agilent.SA.Cdma2kApplication
             ((Keysight.SA.Data.ISetting)(m_isCaptureBufferValid)).SaveRecallType = SaveRecallType.None;
 
             this.m_currentMeasToCaptureBuffer = new ImmediateAction();
+            this.m_currentMeasToCaptureBuffer.CallbackDelegate = new DoCurrentMeasToCaptureBufferDelegate(DoCurrentMeasToCaptureBuffer);
             this.DataDictionary.Add("Current Meas To Capture Buffer", m_currentMeasToCaptureBuffer);
             this._scpiExtender.SetImmediateActionCommand(m_currentMeasToCaptureBuffer, "[:SENSe]:FEED:DATA:STORe");
             this._scpiExtender.SetImmediateActionCommand(m_currentMeasToCaptureBuffer, "[:SENSe]:FEED:SOURce:STORe");
