@@ -197,7 +197,7 @@ namespace Agilent.SA.Application.Controls
         {
             Visible = false;
             FlowDirection = FlowDirection.TopDown;
-            Dock = DockStyle.Fill;
+            AutoSize = true;
         }
 
         public int HelpContext { get; set; }
