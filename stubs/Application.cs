@@ -145,7 +145,7 @@ namespace Agilent.SA.Application
         /// <summary>
         /// The user selects a measurement.
         /// </summary>
-        public void SelectMeasurement(IMeasurement meas)
+        private void SelectMeasurement(IMeasurement meas)
         {
             CurrentMeasurement = meas;
             MeasurementSwappedEvent?.Invoke(this, EventArgs.Empty);

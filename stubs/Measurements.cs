@@ -38,7 +38,7 @@ namespace Agilent.SA.Measurements
         public string Name { get; }
         public string Title { get; }
         public string MacRelation { get; private set; }
-        public IApplication Application { get; }
+        protected IApplication Application { get; }
 
         /// <summary>
         /// The samples of the last acquisition.
