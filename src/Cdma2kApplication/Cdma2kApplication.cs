@@ -177,7 +177,7 @@ namespace Agilent.SA.Cdma2kApplication
             this.m_deviceSelection.Key = "Radio Device";
             this.m_deviceSelection.Value = RadioDevice.Bts;
             this.m_deviceSelection.WrapAround = true;
-            ((Keysight.SA.Data.ISetting)(m_deviceSelection)).SaveRecallType = SaveRecallType.StopApp;
+            m_deviceSelection.SaveRecallType = SaveRecallType.StopApp;
             this._scpiExtender.SetScpiCommand(this.m_deviceSelection, "[:SENSe]:RADio:STANdard:DEVice");
             this._scpiExtender.SetScpiAlias(this.m_deviceSelection, "[:SENSe]:RADio:DEVice", true, true);
             this._scpiExtender.SetScpiQuery(this.m_deviceSelection, "[:SENSe]:RADio:STANdard:DEVice");
@@ -190,7 +190,7 @@ namespace Agilent.SA.Cdma2kApplication
             this.m_optAttenMinClip.Key = "Optimize Mechanical Atten Range";
             this.m_optAttenMinClip.Value = m_optAttenMinClip.DefaultValue;
             this.m_optAttenMinClip.WrapAround = true;
-            ((Keysight.SA.Data.ISetting)(m_optAttenMinClip)).SaveRecallType = SaveRecallType.None;
+            m_optAttenMinClip.SaveRecallType = SaveRecallType.None;
 
 
             m_peakToMeanRatio = AttenParamFactory.CreatePeakToAverageRatio(_scpiExtender, 12.5, false);
@@ -200,7 +200,7 @@ namespace Agilent.SA.Cdma2kApplication
             this.m_dataSource.Key = "DataSource";
             this.m_dataSource.DefaultValue = DataSourceSoapp.RawAdc;
             this.m_dataSource.Value = m_dataSource.DefaultValue;
-            ((Keysight.SA.Data.ISetting)(m_dataSource)).SaveRecallType = SaveRecallType.StopApp;
+            m_dataSource.SaveRecallType = SaveRecallType.StopApp;
             this._scpiExtender.SetScpiCommand(this.m_dataSource, "[:SENSe]:FEED:DATA");
             this._scpiExtender.SetScpiQuery(this.m_dataSource, "[:SENSe]:FEED:DATA");
             this._scpiExtender.SetScpiAlias(this.m_dataSource, "[:SENSe]:FEED:SOURce", true, true);
@@ -209,7 +209,7 @@ namespace Agilent.SA.Cdma2kApplication
             this.m_isCaptureBufferValid.Key = "IsCaptureBufferValid";
             this.m_isCaptureBufferValid.DefaultValue = false;
             this.m_isCaptureBufferValid.Value = m_isCaptureBufferValid.DefaultValue;
-            ((Keysight.SA.Data.ISetting)(m_isCaptureBufferValid)).SaveRecallType = SaveRecallType.None;
+            m_isCaptureBufferValid.SaveRecallType = SaveRecallType.None;
 
             this.m_currentMeasToCaptureBuffer = new ImmediateAction();
             this.m_currentMeasToCaptureBuffer.CallbackDelegate = new DoCurrentMeasToCaptureBufferDelegate(DoCurrentMeasToCaptureBuffer);
@@ -293,10 +293,10 @@ namespace Agilent.SA.Cdma2kApplication
 
         private void AddSpurEmission(string appVer)
         {
-            m_spurEmissionMeasurement = new Agilent.SA.Measurements.SpuriousEmission.SpuriousEmissionMeasurement(
+            m_spurEmissionMeasurement = new SpuriousEmissionMeasurement(
                 "SPE",
                 this,
-                new global::Xsa.Measurement.Core.MeasConfig(),
+                new Xsa.Measurement.Core.MeasConfig(),
                 MeasMode.AdjacentChannels
                 );
 
@@ -308,7 +308,7 @@ namespace Agilent.SA.Cdma2kApplication
 
         private void AddWaveform(string appVer)
         {
-            Xsa.Measurement.Core.WaveformMeasConfig config = new global::Xsa.Measurement.Core.WaveformMeasConfig();
+            Xsa.Measurement.Core.WaveformMeasConfig config = new Xsa.Measurement.Core.WaveformMeasConfig();
             m_Waveform = new Agilent.SA.Measurements.Waveform.WaveformMeas(this, config);
             m_Waveform.ConstructRelationWithMac("Cdma2k." + appVer);
             AddMeasurement(m_Waveform);
@@ -442,7 +442,7 @@ namespace Agilent.SA.Cdma2kApplication
             this.m_periodicTimerOffsetMUISave.DynamicMax = null;
             this.m_periodicTimerOffsetMUISave.DynamicMin = null;
             this.m_periodicTimerOffsetMUISave.EntryQuantizer = null;
-            this.m_periodicTimerOffsetMUISave.FormatString = ("{0:A7}s");
+            this.m_periodicTimerOffsetMUISave.FormatString = "{0:A7}s";
             this.m_periodicTimerOffsetMUISave.MinValue = -10.0;
             this.m_periodicTimerOffsetMUISave.MaxValue = 10.0;
             this.m_periodicTimerOffsetMUISave.Key = "Periodic Timer Offset MUI Save";
@@ -458,7 +458,7 @@ namespace Agilent.SA.Cdma2kApplication
             this.m_extGainValueSelect.Key = "ExternalGainValueSelection";
             this.m_extGainValueSelect.DefaultValue = ExtGain.ExtGainBTS;
             this.m_extGainValueSelect.Value = m_extGainValueSelect.DefaultValue;
-            ((Keysight.SA.Data.ISetting)(m_extGainValueSelect)).SaveRecallType = SaveRecallType.StopApp;
+            m_extGainValueSelect.SaveRecallType = SaveRecallType.StopApp;
 
             DataDictionary.Add("Periodic Timer Offset MUI Save", m_periodicTimerOffsetMUISave);           
             DataDictionary.Add("ExternalGainValueSelection", m_extGainValueSelect);
@@ -482,7 +482,6 @@ namespace Agilent.SA.Cdma2kApplication
         {
             //Get the running off set value and save it for display purposes.        
             var offsetMui = DataDictionary.SafeGet<ITimeParameter>("Periodic Timer Offset MUI");
-            var offsetMuiSave = DataDictionary.SafeGet<ITimeParameter>("Periodic Timer Offset MUI Save");
 
             m_periodicTimerOffsetMUISave.Value += offsetMui.Value;
             offsetMui.Value = 0.0;
@@ -566,10 +565,7 @@ namespace Agilent.SA.Cdma2kApplication
 
         private Boolean IsBase()
         {
-            RadioDevice mode = m_deviceSelection.Value;
-            bool isBase = (mode == RadioDevice.Bts) ? true : false;
-
-            return isBase;
+            return m_deviceSelection.Value == RadioDevice.Bts;
         }
     }
 }
