@@ -88,19 +88,19 @@ namespace Agilent.SA.Cdma2kApplication
 
         void CreateExportPanel()
         {
-            ISaveRecallUI SaveRecallService = ( ISaveRecallUI )InstrumentServiceProvider.GetService<ISaveRecallService>();
+            ISaveRecallUI saveRecallUI = ( ISaveRecallUI )InstrumentServiceProvider.GetService<ISaveRecallService>();
             SoftPanel theExportPanel = new SoappExportPanel( DataDictionary, Application );
-            SaveRecallService.Register( SaveRecallPanelType.Export, _application.Name, theExportPanel );                
+            saveRecallUI.Register( SaveRecallPanelType.Export, _application.Name, theExportPanel );                
         }
     
         void AddSaveRecallStuff()
         {
-                ISaveRecallUI SR = ( ISaveRecallUI )InstrumentServiceProvider.GetService<ISaveRecallService>();
+                ISaveRecallUI saveRecallUI = ( ISaveRecallUI )InstrumentServiceProvider.GetService<ISaveRecallService>();
                 m_soappExportPanel = new SoappExportPanel( DataDictionary, Application );
-                SR.Register( SaveRecallPanelType.Export, _application.Name, m_soappExportPanel );
+                saveRecallUI.Register( SaveRecallPanelType.Export, _application.Name, m_soappExportPanel );
 
                 m_soappImportPanel = new SoappImportPanel( DataDictionary, Application );
-                SR.Register( SaveRecallPanelType.Import, _application.Name, m_soappImportPanel );
+                saveRecallUI.Register( SaveRecallPanelType.Import, _application.Name, m_soappImportPanel );
 
                 this.Controls.Add( m_soappExportPanel );
                 this.Controls.Add( m_soappImportPanel );
